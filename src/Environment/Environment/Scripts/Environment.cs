@@ -499,9 +499,9 @@ public class Environment : MonoBehaviour
 		Vector3 pos, dir;
 		if (pathBlocks.Count > 0)
 		{
-			GameObject pathBlock = pathBlocks [pathBlocks.Count - 1];
-			pos = getEndPosOfPathBlock (pathBlock);
-			dir = getEndDirOfPathBlock (pathBlock);
+			GameObject lastPathBlock = pathBlocks [pathBlocks.Count - 1];
+			pos = getEndPosOfPathBlock (lastPathBlock);
+			dir = getEndDirOfPathBlock (lastPathBlock);
 		}
 		else
 		{

@@ -1,0 +1,101 @@
+// Plain stand-in for the Unity engine: input, time, screen, device, application and log.
+using System;
+using System.Collections.Generic;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace UnityEngine {
+	public static class Input {
+		internal static Vector3 mouse;
+		internal static bool mouseHeld, mouseWas, mouseDown, mouseUp;
+		internal static HashSet<KeyCode> held = new HashSet<KeyCode>(), was = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
+
+		// Presses and releases are the changes since the previous frame.
+		internal static void BeginFrame() {
+			mouseDown = mouseHeld && !mouseWas;
+			mouseUp = !mouseHeld && mouseWas;
+			down.Clear();
+			foreach (KeyCode k in held) if (!was.Contains(k)) down.Add(k);
+		}
+		internal static void EndFrame() {
+			mouseWas = mouseHeld;
+			was = new HashSet<KeyCode>(held);
+		}
+
+		public static Vector3 mousePosition { get { return mouse; } }
+		public static bool GetMouseButton(int button) { return button == 0 && mouseHeld; }
+		public static bool GetMouseButtonDown(int button) { return button == 0 && mouseDown; }
+		public static bool GetMouseButtonUp(int button) { return button == 0 && mouseUp; }
+		public static bool GetKey(KeyCode key) { return held.Contains(key); }
+		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
+
+		// Arrow keys; no joystick is attached.
+		public static float GetAxis(string axisName) {
+			if (axisName == "Horizontal") return Key(KeyCode.RightArrow) - Key(KeyCode.LeftArrow);
+			if (axisName == "Vertical") return Key(KeyCode.UpArrow) - Key(KeyCode.DownArrow);
+			return 0;
+		}
+		static float Key(KeyCode k) { return held.Contains(k) ? 1 : 0; }
+
+		public static Touch[] touches { get { return new Touch[0]; } }
+		public static Vector3 acceleration { get; internal set; }
+		public static string[] GetJoystickNames() { return new string[0]; }
+	}
+
+	public struct Touch {
+		public TouchPhase phase;
+		public Vector2 position;
+	}
+
+	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+	public enum KeyCode {
+		None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32,
+		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+		Delete = 127, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, PageUp = 280, PageDown = 281
+	}
+
+	public static class Time {
+		internal static int frame;
+		public static float deltaTime { get { return 0.02f; } }
+		public static float time { get { return frame * 0.02f; } }
+	}
+
+	public static class Screen {
+		public static int width { get; internal set; } = 1136;
+		public static int height { get; internal set; } = 640;
+		public static int sleepTimeout { get; set; }
+	}
+
+	public static class SleepTimeout {
+		public const int NeverSleep = -1;
+		public const int SystemSetting = -2;
+	}
+
+	public enum DeviceType { Unknown, Handheld, Console, Desktop }
+
+	public static class SystemInfo {
+		public static DeviceType deviceType { get { return DeviceType.Desktop; } }
+		// DEVICE_ID if set, else an id made from this machine's name.
+		public static string deviceUniqueIdentifier {
+			get {
+				string id = Environment.GetEnvironmentVariable("DEVICE_ID");
+				return !string.IsNullOrEmpty(id) ? id : Convert.ToHexStringLower(SHA1.HashData(Encoding.UTF8.GetBytes(Environment.MachineName)));
+			}
+		}
+	}
+
+	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
+	public static class Application {
+		public static string loadedLevelName { get; internal set; }
+		// The scene is loaded at the end of the frame.
+		public static void LoadLevel(string name) { Host.pendingLevel = name; }
+		public static void OpenURL(string url) { Host.Print("OpenURL: " + url); }
+		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
+	}
+
+	public static class Debug {
+		public static void Log(object message) { Host.Print(message == null ? "Null" : message.ToString()); }
+	}
+}

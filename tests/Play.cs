@@ -1,0 +1,27 @@
+using System.IO;
+using UnityEngine;
+
+// Drives the example's scenes as a player would: the same commands as typed input.
+public static class Play {
+
+    public static void Fresh() {
+        Device.Setup();
+        System.Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", Path.GetTempFileName());
+        Host.ReloadPlayerPrefs();
+        Soomla.Market.Pays = false;
+        Host.Print = System.Console.WriteLine;
+    }
+
+    public static void Start(string scene) {
+        Fresh();
+        Host.LoadScene(scene);
+    }
+
+    public static void Do(params string[] commands) {
+        foreach (string command in commands) Commands.Run(command);
+    }
+
+    public static string Show() {
+        return Commands.Show();
+    }
+}
