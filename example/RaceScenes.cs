@@ -15,23 +15,7 @@ public static class RaceScenes {
 		for (int i = 0; i < 10; i++) HeliBuilder.Build("Helicopter_" + i).AddComponent<Helicopter>();
 		MenuScenes.Store();
 
-		GameObject input = new GameObject("Input");
-		foreach (string path in new string[] { "Collective/Scale", "Collective/Ind", "Pedal/Scale", "Pedal/Ind" })
-			Add<GUITexture>(input, path).enabled = false;  // turned on at fly
-		foreach (string path in new string[] { "Cyclic/Scale", "Cyclic/IndEnd", "Cyclic/IndBar", "Cyclic/VelInd" })
-			Add<RotatableGuiItem>(input, path).manualCallOnGUI = true;
-		Add<GUIText>(input, "Cyclic/GuiText");
-		input.AddComponent<GLevelInput>();
-
-		GameObject ind = new GameObject("Indicators");
-		Add<AudioSource>(ind, "WarningSound");
-		foreach (string path in new string[] { "HoriAwayInd/Scale", "HoriAwayInd/Ind", "VertAwayInd/Scale", "VertAwayInd/Ind" })
-			Add<GUITexture>(ind, path);
-		foreach (string name in new string[] { "Map", "Frame", "Heli_0", "Heli_1", "Heli_2", "Heli_3", "Heli_4", "Heli_5", "Heli_6", "Heli_7", "Heli_8", "Heli_9" })
-			Add<RotatableGuiItem>(ind, "MapView/" + name).manualCallOnGUI = true;
-		Add<GUIText>(ind, "Stat");
-		ind.AddComponent<GLevelIndicator>();
-
+		// the GUI reads the pointer first each frame, then the input sliders use it
 		GameObject gui = new GameObject("GUI");
 		Add<GUITexture>(gui, "AddBoost/Btn/Bg");
 		Add<GUIText>(gui, "AddBoost/Btn/Title");
@@ -47,11 +31,28 @@ public static class RaceScenes {
 		Add<GUIText>(gui, "TraingPopup/Desc");
 		gui.AddComponent<GLevelGUI>();
 
-		// the camera starts above the route's start line and settles behind the player
+		GameObject input = new GameObject("Input");
+		foreach (string path in new string[] { "Collective/Scale", "Collective/Ind", "Pedal/Scale", "Pedal/Ind" })
+			Add<GUITexture>(input, path).enabled = false;  // turned on at fly
+		foreach (string path in new string[] { "Cyclic/Scale", "Cyclic/IndEnd", "Cyclic/IndBar", "Cyclic/VelInd" })
+			Add<RotatableGuiItem>(input, path).manualCallOnGUI = true;
+		Add<GUIText>(input, "Cyclic/GuiText");
+		input.AddComponent<GLevelInput>();
+
+		GameObject ind = new GameObject("Indicators");
+		Add<AudioSource>(ind, "WarningSound").clip = Resources.Load("Sounds/warning") as AudioClip;
+		foreach (string path in new string[] { "HoriAwayInd/Scale", "HoriAwayInd/Ind", "VertAwayInd/Scale", "VertAwayInd/Ind" })
+			Add<GUITexture>(ind, path);
+		foreach (string name in new string[] { "Map", "Frame", "Heli_0", "Heli_1", "Heli_2", "Heli_3", "Heli_4", "Heli_5", "Heli_6", "Heli_7", "Heli_8", "Heli_9" })
+			Add<RotatableGuiItem>(ind, "MapView/" + name).manualCallOnGUI = true;
+		Add<GUIText>(ind, "Stat");
+		ind.AddComponent<GLevelIndicator>();
+
+		// the camera starts above the start block (its middle lies 180 to 290 m behind the start line) and settles behind the player
 		GLevelConf glConf = AppSession.Instance.CurrSceneData == null ? Config.Instance.GLevelGroups[0].GLevels[0]
 			: (GLevelConf)AppSession.Instance.CurrSceneData["glConf"];
 		GameObject cam = new GameObject("Main Camera");
-		cam.transform.position = glConf.InitPathBlockPos + new Vector3(0, 30, 0);
+		cam.transform.position = glConf.InitPathBlockPos - 240 * glConf.InitPathBlockDir + new Vector3(0, 30, 0);
 		cam.AddComponent<Camera>();
 		cam.AddComponent<HeliCamera>();
 	}

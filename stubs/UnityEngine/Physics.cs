@@ -57,7 +57,7 @@ namespace UnityEngine {
 		internal Vector3 wCenter, wHalf;
 		internal Quaternion wRot, wInv;
 		internal float radius2;
-		Vector3 seenPos, seenCenter, seenSize;
+		Vector3 seenPos, seenScale, seenCenter, seenSize;
 		Quaternion seenRot;
 		Transform seenParent;
 		bool seen;
@@ -68,10 +68,10 @@ namespace UnityEngine {
 			Transform t = transform;
 			Vector3 lp = t.localPosition;
 			Quaternion lr = t.localRotation;
-			if (seen && Same(lp, seenPos) && lr.x == seenRot.x && lr.y == seenRot.y && lr.z == seenRot.z && lr.w == seenRot.w
+			if (seen && Same(lp, seenPos) && Same(t.localScale, seenScale) && lr.x == seenRot.x && lr.y == seenRot.y && lr.z == seenRot.z && lr.w == seenRot.w
 				&& (object)t.parentT == seenParent && Same(center, seenCenter) && Same(size, seenSize)) return;
 			seen = true;
-			seenPos = lp; seenRot = lr; seenParent = t.parentT; seenCenter = center; seenSize = size;
+			seenPos = lp; seenScale = t.localScale; seenRot = lr; seenParent = t.parentT; seenCenter = center; seenSize = size;
 			Vector3 s = t.lossyScale;
 			wRot = t.rotation;
 			wInv = Quaternion.Inverse(wRot);
@@ -175,9 +175,9 @@ namespace UnityEngine {
 				}
 				Vector3 axis;
 				float depth;
-				if (dx <= dy && dx <= dz) { axis = new Vector3(Math.Sign(l.x), 0, 0); depth = dx; }
-				else if (dy <= dz) { axis = new Vector3(0, Math.Sign(l.y), 0); depth = dy; }
-				else { axis = new Vector3(0, 0, Math.Sign(l.z)); depth = dz; }
+				if (dx <= dy && dx <= dz) { axis = new Vector3(l.x < 0 ? -1 : 1, 0, 0); depth = dx; }
+				else if (dy <= dz) { axis = new Vector3(0, l.y < 0 ? -1 : 1, 0); depth = dy; }
+				else { axis = new Vector3(0, 0, l.z < 0 ? -1 : 1); depth = dz; }
 				Vector3 normal = box.wRot * axis;
 				Vector3 v = b.velocity;
 				if (depth > 0) {

@@ -1167,7 +1167,7 @@ public class Environment : MonoBehaviour
 	
 	public Vector3 CalcLandingTargetPointOfHeli (int heliIndx, float mrHeight)
 	{
-		return CalcTargetPointOfPbOfHeli (pathBlocks.Count - 1, heliIndx);
+		return CalcTargetPointOfPbOfHeli (pathBlocks.Count - 1, heliIndx, true) + mrHeight * Vector3.up;
 	}
 	
 	private Vector3 CalcTargetPointOfPbOfHeli (
