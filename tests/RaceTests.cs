@@ -152,6 +152,16 @@ public class RaceTests {
         Play.Do("tilt 0.25 0.2 -0.9");
         Assert.Equal(0.5f, Heli(0).inpCyclicRigt, 3);
         Assert.Equal(0.4f, Heli(0).inpCyclicFord, 3);
+
+        // on a phone, a tap on the cyclic area takes the tilt as level
+        RotatableGuiItem cyclic = GameObject.Find("Input/Cyclic/Scale").GetComponent<RotatableGuiItem>();
+        System.Environment.SetEnvironmentVariable("DEVICE_TYPE", "Handheld");
+        try {
+            Play.Do("tap " + cyclic.x + " " + cyclic.y, "wait 0.1");
+        } finally {
+            System.Environment.SetEnvironmentVariable("DEVICE_TYPE", null);
+        }
+        Assert.Equal(0f, Heli(0).inpCyclicFord, 3);
     }
 
     // J10

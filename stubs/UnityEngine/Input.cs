@@ -6,7 +6,7 @@ using System.Text;
 
 namespace UnityEngine {
 	public static class Input {
-		internal static Vector3 mouse;
+		internal static Vector3 mouse, mouseLast;
 		internal static bool mouseHeld, mouseWas, mouseDown, mouseUp;
 		internal static HashSet<KeyCode> held = new HashSet<KeyCode>(), was = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
 
@@ -19,6 +19,7 @@ namespace UnityEngine {
 		}
 		internal static void EndFrame() {
 			mouseWas = mouseHeld;
+			mouseLast = mouse;
 			was = new HashSet<KeyCode>(held);
 		}
 
@@ -37,7 +38,15 @@ namespace UnityEngine {
 		}
 		static float Key(KeyCode k) { return held.Contains(k) ? 1 : 0; }
 
-		public static Touch[] touches { get { return new Touch[0]; } }
+		// On a handheld the pointer is the one touch.
+		public static Touch[] touches {
+			get {
+				if (SystemInfo.deviceType != DeviceType.Handheld || !(mouseHeld || mouseUp)) return new Touch[0];
+				TouchPhase phase = mouseDown ? TouchPhase.Began : mouseUp ? TouchPhase.Ended
+					: mouse != mouseLast ? TouchPhase.Moved : TouchPhase.Stationary;
+				return new Touch[] { new Touch { phase = phase, position = new Vector2(mouse.x, mouse.y) } };
+			}
+		}
 		public static Vector3 acceleration { get; internal set; }
 		public static string[] GetJoystickNames() { return new string[0]; }
 	}
@@ -75,7 +84,10 @@ namespace UnityEngine {
 	public enum DeviceType { Unknown, Handheld, Console, Desktop }
 
 	public static class SystemInfo {
-		public static DeviceType deviceType { get { return DeviceType.Desktop; } }
+		// A desktop, or a phone when DEVICE_TYPE is Handheld.
+		public static DeviceType deviceType {
+			get { return Environment.GetEnvironmentVariable("DEVICE_TYPE") == "Handheld" ? DeviceType.Handheld : DeviceType.Desktop; }
+		}
 		// DEVICE_ID if set, else an id made from this machine's name.
 		public static string deviceUniqueIdentifier {
 			get {
