@@ -6,14 +6,6 @@ using Xunit;
 // The game's own rules: route catalogue, saved progress, R$ and the pointer.
 public class GameRulesTests {
 
-    static GLevelConf Gl(int glgInd, int glInd) {
-        return Config.Instance.GLevelGroups[glgInd].GLevels[glInd];
-    }
-
-    static StoreManager Store() {
-        return GameObject.Find("StoreManager").GetComponent<StoreManager>();
-    }
-
     // J1
     [Fact]
     public void CatalogueOfRoutes() {
@@ -28,13 +20,13 @@ public class GameRulesTests {
             groups.SelectMany(g => g.GLevels).Select(gl => h.GetGlgGlTitle(gl)));
         Assert.Equal(Enumerable.Range(0, 13), groups.SelectMany(g => g.GLevels).Select(gl => gl.Reward));
 
-        Assert.True(h.IsGlTraining(Gl(0, 0)));
-        Assert.False(h.IsGlTraining(Gl(0, 1)));
-        Assert.False(h.IsGlTraining(Gl(1, 0)));
-        Assert.Same(Gl(0, 2), h.GetNextGl(Gl(0, 1)));
-        Assert.Same(Gl(1, 0), h.GetNextGl(Gl(0, 3)));
-        Assert.Same(Gl(3, 0), h.GetNextGl(Gl(2, 2)));
-        Assert.Null(h.GetNextGl(Gl(3, 2)));
+        Assert.True(h.IsGlTraining(Play.Gl(0, 0)));
+        Assert.False(h.IsGlTraining(Play.Gl(0, 1)));
+        Assert.False(h.IsGlTraining(Play.Gl(1, 0)));
+        Assert.Same(Play.Gl(0, 2), h.GetNextGl(Play.Gl(0, 1)));
+        Assert.Same(Play.Gl(1, 0), h.GetNextGl(Play.Gl(0, 3)));
+        Assert.Same(Play.Gl(3, 0), h.GetNextGl(Play.Gl(2, 2)));
+        Assert.Null(h.GetNextGl(Play.Gl(3, 2)));
     }
 
     // J2
@@ -53,8 +45,8 @@ public class GameRulesTests {
         ds.InvitnCodeDone = true;
         ds.PercentToPassTraining = 100;
         ds.PercentToPowerBoost2 = 100;
-        ds.SetPercentTo1stInGl(Gl(1, 2), 89);
-        ds.SetGlPassed(Gl(2, 0), true);
+        ds.SetPercentTo1stInGl(Play.Gl(1, 2), 89);
+        ds.SetGlPassed(Play.Gl(2, 0), true);
         Host.ReloadPlayerPrefs();
 
         Assert.Equal(7, ds.PlayerHeliColorIndx);
@@ -66,10 +58,10 @@ public class GameRulesTests {
         Assert.Equal(100, ds.PercentToPassTraining);
         Assert.Equal(0, ds.PercentToPowerBoost1);
         Assert.Equal(100, ds.PercentToPowerBoost2);
-        Assert.Equal(89, ds.GetPercentTo1stInGl(Gl(1, 2)));
-        Assert.Equal(0, ds.GetPercentTo1stInGl(Gl(1, 1)));
-        Assert.True(ds.IsGlPassed(Gl(2, 0)));
-        Assert.False(ds.IsGlPassed(Gl(0, 2)));
+        Assert.Equal(89, ds.GetPercentTo1stInGl(Play.Gl(1, 2)));
+        Assert.Equal(0, ds.GetPercentTo1stInGl(Play.Gl(1, 1)));
+        Assert.True(ds.IsGlPassed(Play.Gl(2, 0)));
+        Assert.False(ds.IsGlPassed(Play.Gl(0, 2)));
 
         // the option screen shows what was kept
         Host.LoadScene("option");
@@ -85,27 +77,27 @@ public class GameRulesTests {
         Helper h = Helper.Instance;
         DataStorage ds = DataStorage.Instance;
 
-        Assert.True(h.IsPlayableGl(Gl(0, 0)));
-        Assert.False(h.IsPlayableGl(Gl(0, 1)));
-        Assert.Same(Gl(0, 0), h.GetMaxPlayableGl());
+        Assert.True(h.IsPlayableGl(Play.Gl(0, 0)));
+        Assert.False(h.IsPlayableGl(Play.Gl(0, 1)));
+        Assert.Same(Play.Gl(0, 0), h.GetMaxPlayableGl());
 
-        ds.SetGlPassed(Gl(0, 0), true);
-        Assert.True(h.IsPlayableGl(Gl(0, 1)));
-        Assert.Same(Gl(0, 1), h.GetMaxPlayableGl());
+        ds.SetGlPassed(Play.Gl(0, 0), true);
+        Assert.True(h.IsPlayableGl(Play.Gl(0, 1)));
+        Assert.Same(Play.Gl(0, 1), h.GetMaxPlayableGl());
 
-        ds.SetGlPassed(Gl(0, 1), true);
-        ds.SetGlPassed(Gl(0, 2), true);
-        Assert.False(h.IsPlayableGl(Gl(1, 0)));
-        ds.SetGlPassed(Gl(0, 3), true);
-        Assert.True(h.IsPlayableGl(Gl(1, 0)));
-        Assert.False(h.IsPlayableGl(Gl(1, 1)));
-        Assert.Same(Gl(1, 0), h.GetMaxPlayableGl());
+        ds.SetGlPassed(Play.Gl(0, 1), true);
+        ds.SetGlPassed(Play.Gl(0, 2), true);
+        Assert.False(h.IsPlayableGl(Play.Gl(1, 0)));
+        ds.SetGlPassed(Play.Gl(0, 3), true);
+        Assert.True(h.IsPlayableGl(Play.Gl(1, 0)));
+        Assert.False(h.IsPlayableGl(Play.Gl(1, 1)));
+        Assert.Same(Play.Gl(1, 0), h.GetMaxPlayableGl());
     }
 
     [Fact]
     public void SpendRDRefusesShortBalance() {
         Play.Start("home");
-        StoreManager sm = Store();
+        StoreManager sm = Play.Store();
         Assert.Equal(0, sm.GetBalanceRD());
 
         sm.EarnRD(98, EarnRdType.reward);
@@ -120,7 +112,7 @@ public class GameRulesTests {
     [Fact]
     public void PurchaseEndsWhenTheMarketAnswers() {
         Play.Start("home");
-        StoreManager sm = Store();
+        StoreManager sm = Play.Store();
         GUIText msg = GameObject.Find("ShopGUI").GetComponent<ShopGUI>().MsgTxt;
         sm.EarnRD(50, EarnRdType.reward);
 

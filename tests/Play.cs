@@ -24,4 +24,12 @@ public static class Play {
     public static string Show() {
         return Commands.Show();
     }
+
+    public static GLevelConf Gl(int glgInd, int glInd) {
+        return Config.Instance.GLevelGroups[glgInd].GLevels[glInd];
+    }
+
+    public static StoreManager Store() {
+        return GameObject.Find("StoreManager").GetComponent<StoreManager>();
+    }
 }

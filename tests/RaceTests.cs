@@ -7,10 +7,6 @@ using Xunit;
 // Races (scene glevel), the track generator and all routes side by side, through the example's scenes.
 public class RaceTests {
 
-    static GLevelConf Gl(int glgInd, int glInd) {
-        return Config.Instance.GLevelGroups[glgInd].GLevels[glInd];
-    }
-
     static Environment Env() {
         return GameObject.Find("Environment").GetComponent<Environment>();
     }
@@ -25,7 +21,7 @@ public class RaceTests {
 
     // The route list starts a route.
     static void Race(int glgInd, int glInd) {
-        AppSession.Instance.loadGlScene(Gl(glgInd, glInd));
+        AppSession.Instance.loadGlScene(Play.Gl(glgInd, glInd));
         Host.Step();
     }
 
@@ -57,7 +53,7 @@ public class RaceTests {
     }
 
     static int Balance() {
-        return GameObject.Find("StoreManager").GetComponent<StoreManager>().GetBalanceRD();
+        return Play.Store().GetBalanceRD();
     }
 
     // J7
@@ -68,7 +64,7 @@ public class RaceTests {
         Race(1, 0);
         Play.Do("wait 2");
         Environment env = Env();
-        GLevelConf gl = Gl(1, 0);
+        GLevelConf gl = Play.Gl(1, 0);
         List<GameObject> laid = Host.AllObjects().Where(o => o.transform.parent != null && o.transform.parent.name == "Env").ToList();
         Assert.Equal(gl.PathBlocks.Count, laid.Count(o => o.tag.StartsWith("path_")));
         Assert.Equal(gl.PathBlocks.Sum(pb => pb.Buildings == null ? 0 : pb.Buildings.Count), laid.Count(o => o.tag.StartsWith("building_")));
@@ -222,9 +218,9 @@ public class RaceTests {
         Assert.Contains("text GUI/Popup/Text2: Reward R$4!", show);
         Assert.Contains("text GUI/Popup/Btn4/Title: Play Next", show);
         Assert.Equal(4, Balance());
-        Assert.True(DataStorage.Instance.IsGlPassed(Gl(1, 0)));
+        Assert.True(DataStorage.Instance.IsGlPassed(Play.Gl(1, 0)));
         Play.Do("tap GUI/Popup/Btn4/Bg");
-        Assert.Same(Gl(1, 1), Env().GlConf);
+        Assert.Same(Play.Gl(1, 1), Env().GlConf);
         Play.Do("tap GUI/AddBoost/Btn/Bg");
         Assert.Equal("home", Application.loadedLevelName);
     }
