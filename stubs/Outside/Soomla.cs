@@ -148,20 +148,14 @@ namespace Soomla {
 				return;
 			}
 			PurchasableVirtualItem pvi = (PurchasableVirtualItem)item;
-			StoreEvents.PurchaseStarted(pvi);
 			new GameObject("MarketAnswer").AddComponent<MarketAnswer>().Item = pvi;
 		}
 	}
 
 	public static class StoreEvents {
-		public static event Action<PurchasableVirtualItem> OnMarketPurchaseStarted;
 		public static event Action<PurchasableVirtualItem, string> OnMarketPurchase;
 		public static event Action<PurchasableVirtualItem> OnMarketPurchaseCancelled;
 		public static event Action<string> OnUnexpectedErrorInStore;
-
-		internal static void PurchaseStarted(PurchasableVirtualItem pvi) {
-			if (OnMarketPurchaseStarted != null) OnMarketPurchaseStarted(pvi);
-		}
 
 		internal static void Purchased(PurchasableVirtualItem pvi) {
 			if (OnMarketPurchase != null) OnMarketPurchase(pvi, string.Empty);

@@ -111,14 +111,6 @@ namespace UnityEngine {
 			return c;
 		}
 
-		// Calls the message on every enabled behaviour of this object.
-		internal void Send(string method, object arg) {
-			foreach (Component c in components.ToArray()) {
-				MonoBehaviour b = c as MonoBehaviour;
-				if (b != null && b.enabled && !b.destroyed) Host.Call(b, method, arg);
-			}
-		}
-
 		// A name, or a path such as "root/child"; active objects only.
 		public static GameObject Find(string name) {
 			string[] path = name.Split('/');
