@@ -247,8 +247,9 @@ public class RaceTests {
         Assert.Equal(GlPopupType.none, Gui().CurrPopupType);
         Assert.InRange(player.AwayFromPbUp, 10, 70);
 
+        Play.Do("press 1096 600");  // on the pause button as the player leaves the path
         player.transform.position += 300 * player.transform.right;
-        Play.Do("wait 0.1");
+        Play.Do("wait 0.1", "release");
         Assert.Contains("text GUI/Popup/Text1: Helicopter out of Range", Play.Show());
         Play.Do("tap GUI/Popup/Btn3/Bg");  // Quit Race
         Assert.Equal("glevel_list", Application.loadedLevelName);

@@ -507,6 +507,8 @@ public class GLevelGUI : MonoBehaviour {
 			// Show interstitial ad later than pop up.
 			adManager.ShowInterstitial(1f);
 		}
+		// A button pressed before the popup does nothing.
+		UpdActBtnTxr(null);
 		// Show popup.
 		popup.SetActive(true);
 
