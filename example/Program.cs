@@ -46,8 +46,9 @@ public static class Commands {
 			break;
 		case "key":
 			KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), w[1], true);
+			float seconds = w.Length > 2 ? F(w[2]) : 0;
 			Host.SetKey(key, true);
-			Frames(w.Length > 2 ? F(w[2]) : 0);
+			Frames(seconds);
 			Host.SetKey(key, false);
 			Host.Step();
 			break;
@@ -84,7 +85,7 @@ public static class Commands {
 	static Vector2 Centre(string path) {
 		GameObject obj = GameObject.Find(path);
 		if (obj == null) obj = Host.AllObjects().Find(o => PathOf(o) == path);
-		if (obj == null) throw new ArgumentException("no object " + path);
+		if (obj == null || obj.GetComponent<GUITexture>() == null) throw new ArgumentException("no object with a GUITexture " + path);
 		Rect r = obj.GetComponent<GUITexture>().pixelInset;
 		return new Vector2(r.x + r.width / 2, r.y + r.height / 2);
 	}
@@ -126,6 +127,9 @@ public static class Program {
 			Host.Step();
 		} else Host.LoadScene(args.Length > 0 ? args[0] : "home");
 		string line;
-		while ((line = Console.ReadLine()) != null && line.Trim() != "quit") Commands.Run(line);
+		while ((line = Console.ReadLine()) != null && line.Trim() != "quit") {
+			// a mistyped command is told and skipped
+			try { Commands.Run(line); } catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException) { Host.Print(e.Message); }
+		}
 	}
 }

@@ -47,6 +47,21 @@ public class MenuTests {
         Assert.StartsWith("scene option", Play.Show());
     }
 
+    // J3 at the start: a mistyped command is told and skipped, and holds no key
+    [Fact]
+    public void MistypedCommandsLeaveTheStartRunning() {
+        Play.Fresh();
+        System.IO.TextReader stdin = System.Console.In;
+        System.Console.SetIn(new System.IO.StringReader("tap GUI/Nothing\ntap GUI/AddRDBtn\ntap\nkey UpArrow x\ntap GUI/OptionBtn\n"));
+        try {
+            Program.Main(new[] { "home" });
+        } finally {
+            System.Console.SetIn(stdin);
+        }
+        Assert.False(Input.GetKey(KeyCode.UpArrow));
+        Assert.StartsWith("scene option", Play.Show());
+    }
+
     // J4, and J2 through the screen
     [Fact]
     public void OptionsScreen() {
