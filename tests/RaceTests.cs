@@ -158,6 +158,14 @@ public class RaceTests {
             System.Environment.SetEnvironmentVariable("DEVICE_TYPE", null);
         }
         Assert.Equal(0f, Heli(0).inpCyclicFord, 3);
+
+        // the joystick source reads the key axis (arrows or WASD), which moves at 3 a second
+        Play.Fresh();
+        DataStorage.Instance.AxisInpSource = AxisInpSrc.joystick;
+        Race(1, 0);
+        Until(PlayState.fly);
+        Play.Do("key W 0.1");
+        Assert.Equal(0.24f, Heli(0).inpCyclicFord, 2);
     }
 
     // J10

@@ -9,6 +9,7 @@ namespace UnityEngine {
 		internal static Vector3 mouse, mouseLast;
 		internal static bool mouseHeld, mouseWas, mouseDown, mouseUp;
 		internal static HashSet<KeyCode> held = new HashSet<KeyCode>(), was = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
+		static float horizontal, vertical;
 
 		// Presses and releases are the changes since the previous frame.
 		internal static void BeginFrame() {
@@ -16,6 +17,8 @@ namespace UnityEngine {
 			mouseUp = !mouseHeld && mouseWas;
 			down.Clear();
 			foreach (KeyCode k in held) if (!was.Contains(k)) down.Add(k);
+			horizontal = Axis(horizontal, Key(KeyCode.RightArrow, KeyCode.D) - Key(KeyCode.LeftArrow, KeyCode.A));
+			vertical = Axis(vertical, Key(KeyCode.UpArrow, KeyCode.W) - Key(KeyCode.DownArrow, KeyCode.S));
 		}
 		internal static void EndFrame() {
 			mouseWas = mouseHeld;
@@ -30,13 +33,18 @@ namespace UnityEngine {
 		public static bool GetKey(KeyCode key) { return held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
 
-		// Arrow keys; no joystick is attached.
+		// Arrow keys or WASD; no joystick is attached.
 		public static float GetAxis(string axisName) {
-			if (axisName == "Horizontal") return Key(KeyCode.RightArrow) - Key(KeyCode.LeftArrow);
-			if (axisName == "Vertical") return Key(KeyCode.UpArrow) - Key(KeyCode.DownArrow);
+			if (axisName == "Horizontal") return horizontal;
+			if (axisName == "Vertical") return vertical;
 			return 0;
 		}
-		static float Key(KeyCode k) { return held.Contains(k) ? 1 : 0; }
+		static float Key(KeyCode k, KeyCode alt) { return held.Contains(k) || held.Contains(alt) ? 1 : 0; }
+		// The engine's default key axis: toward the held side at 3 a second (from 0 on a turn), back to 0 at 3 a second.
+		static float Axis(float value, float target) {
+			if (value * target < 0) value = 0;
+			return target > value ? Math.Min(value + 3 * Time.deltaTime, target) : Math.Max(value - 3 * Time.deltaTime, target);
+		}
 
 		// On a handheld the pointer is the one touch.
 		public static Touch[] touches {
