@@ -9,7 +9,9 @@ public class AdManager : MonoBehaviour {
         Ads.SetBannerPosition(AppSession.Instance.CurrSceneType == SceneType.glevel ? BannerPosition.Top : BannerPosition.Bottom);
     }
 
+    // A popup closed before its interstitial came: that one is not shown.
     public void CacheInterstitial() {
+        CancelInvoke("showInterstitialNow");
         Ads.CacheInterstitial();
     }
 

@@ -277,6 +277,9 @@ namespace UnityEngine {
 		public void Invoke(string methodName, float time) {
 			Host.invokes.Add(new Host.PendingInvoke { owner = this, method = methodName, due = Time.time + time });
 		}
+		public void CancelInvoke(string methodName) {
+			foreach (Host.PendingInvoke p in Host.invokes) if (p.owner == this && p.method == methodName) p.done = true;
+		}
 
 		// Runs the routine to its first yield now, then on later frames.
 		public Coroutine StartCoroutine(IEnumerator routine) {
