@@ -246,6 +246,7 @@ public class RaceTests {
         Assert.False(Env().GamePaused);
         Assert.Equal(GlPopupType.none, Gui().CurrPopupType);
         Assert.InRange(player.AwayFromPbUp, 10, 70);
+        Assert.True(player.HeliKmph.magnitude < 1);  // from rest, not with the wreck's speed from before the shop
 
         player.transform.position += 300 * player.transform.right;
         Play.Do("wait 0.1");

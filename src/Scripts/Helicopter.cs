@@ -535,8 +535,8 @@ public class Helicopter : MonoBehaviour
 				transform.position=environment.CalcReconsctPosOfHeli(currPbIndx,indx);
 				transform.rotation=Quaternion.LookRotation(
 							environment.PathBlocks[currPbIndx].transform.forward,Vector3.up);
-				rigidbody.velocity=Vector3.zero;
-				rigidbody.angularVelocity=Vector3.zero;
+				rigidbody.velocity=pausedVelocity=Vector3.zero;
+				rigidbody.angularVelocity=pausedAngularVelocity=Vector3.zero;
 				UpdMRFBarAlign(mrfBarForward,mainRotor.forward);
 				UpdMRFBarAlign(mrfBarBack,-mainRotor.forward);
 				UpdMRFBarAlign(mrfBarRight,mainRotor.right);
