@@ -175,7 +175,7 @@ public class Helicopter : MonoBehaviour
 								rigidbody.isKinematic=true;
 								explosion.transform.Find("smoke").particleEmitter.enabled=false;
 						}else if(!gamePaused && this.gamePaused){
-								sound.Play();
+								if(engineOn)sound.Play();
 								rigidbody.isKinematic=false;
 								rigidbody.AddForce(pausedVelocity,ForceMode.VelocityChange);
 								rigidbody.AddTorque(pausedAngularVelocity,ForceMode.VelocityChange);
