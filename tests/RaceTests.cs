@@ -254,6 +254,7 @@ public class RaceTests {
         Assert.False(Env().GamePaused);
         Assert.Equal(GlPopupType.none, Gui().CurrPopupType);
         Assert.InRange(player.AwayFromPbUp, 10, 70);
+        Assert.True(player.HeliKmph.magnitude < 1);  // from rest, not with the wreck's speed from before the shop
 
         Play.Do("press 1096 600");  // on the pause button as the player leaves the path
         player.transform.position += 300 * player.transform.right;
