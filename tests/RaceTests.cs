@@ -212,6 +212,10 @@ public class RaceTests {
         }
         Assert.True(player.EngineOn);
         Assert.True(warning.isPlaying);
+        Play.Do("tap GUI/PauseBtn", "wait 1");  // the pause stills the warning as the engine's sound
+        Assert.False(warning.isPlaying);
+        Play.Do("tap GUI/Popup/Btn1/Bg");  // Resume, still near the edge
+        Assert.True(warning.isPlaying);
     }
 
     // J12

@@ -181,7 +181,7 @@ public class GLevelIndicator : MonoBehaviour {
 		}
 		stat.text = routeTitle + "\nPos: " + racePosWord + "\nLap: " + playerHeli.NthLapView + "/" + env.TotLap;
 		//---update alert sound...
-		if(playerHeli.EngineOn && (playerHeli.AwayFromPbUp/ playerHeli.AwayFromPbUpMax > 0.7f || 
+		if(playerHeli.EngineOn && !env.GamePaused && (playerHeli.AwayFromPbUp/ playerHeli.AwayFromPbUpMax > 0.7f || 
 		   playerHeli.AwayFromPbRight >= 0 && playerHeli.AwayFromPbRight/ playerHeli.AwayFromPbRightMax > 0.7f ||
 		   playerHeli.AwayFromPbRight < 0 && -playerHeli.AwayFromPbRight/ playerHeli.AwayFromPbLeftMax > 0.7f)) {
 			if(warningSnd.isPlaying == false) {
