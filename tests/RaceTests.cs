@@ -52,6 +52,14 @@ public class RaceTests {
         }
     }
 
+    // A new race on Mars that has started, the cyclic read from that source.
+    static void FlyWith(AxisInpSrc source) {
+        Play.Fresh();
+        DataStorage.Instance.AxisInpSource = source;
+        Race(1, 0);
+        Until(PlayState.fly);
+    }
+
     static int Balance() {
         return Play.Store().GetBalanceRD();
     }
@@ -141,10 +149,7 @@ public class RaceTests {
         Play.Do("wait 0.2");
         Assert.NotEqual(coll, player.inpCollective);
 
-        Play.Fresh();
-        DataStorage.Instance.AxisInpSource = AxisInpSrc.accelerometer;
-        Race(1, 0);
-        Until(PlayState.fly);
+        FlyWith(AxisInpSrc.accelerometer);
         Play.Do("tilt 0.25 0.2 -0.9");
         Assert.Equal(0.5f, Heli(0).inpCyclicRigt, 3);
         Assert.Equal(0.4f, Heli(0).inpCyclicFord, 3);
@@ -160,10 +165,7 @@ public class RaceTests {
         Assert.Equal(0f, Heli(0).inpCyclicFord, 3);
 
         // the joystick source reads the key axis (arrows or WASD), which moves at 3 a second
-        Play.Fresh();
-        DataStorage.Instance.AxisInpSource = AxisInpSrc.joystick;
-        Race(1, 0);
-        Until(PlayState.fly);
+        FlyWith(AxisInpSrc.joystick);
         Play.Do("key W 0.1");
         Assert.Equal(0.24f, Heli(0).inpCyclicFord, 2);
     }
