@@ -5,13 +5,6 @@ using Xunit;
 // The menu screens, driven by typed commands: home, options, shop, Game Center and ads.
 public class MenuTests {
 
-    // what the game printed (Debug.Log, OpenURL, the stand-ins) from now on
-    static List<string> Printed() {
-        List<string> log = new List<string>();
-        Host.Print = log.Add;
-        return log;
-    }
-
     // a new process on the same saved preferences
     static void Restart(string scene) {
         Host.ReloadPlayerPrefs();
@@ -75,7 +68,7 @@ public class MenuTests {
         Play.Do("tap GUI/InfoPopup/CloseBtn");
         Assert.DoesNotContain("InfoPopup", Play.Show());
 
-        List<string> log = Printed();
+        List<string> log = Play.Printed();
         Play.Do("tap GUI/LikeBtn/Bg", "tap GUI/FollowBtn/Bg", "tap GUI/InviteBtn/Bg", "tap GUI/MoreGameBtn/Bg");
         Assert.Equal(new[] { "OpenURL: https://www.facebook.com/daldeTro", "OpenURL: https://twitter.com/daldeTro",
             "OpenURL: http://play.daldetro.example/helicopter-race/invite/?di=" + SystemInfo.deviceUniqueIdentifier,
@@ -101,7 +94,7 @@ public class MenuTests {
         Assert.Contains("ShopGUI/View/CurrBalance: R$1250", shown);
         Assert.DoesNotContain("D1Btn", shown);
 
-        List<string> log = Printed();
+        List<string> log = Play.Printed();
         System.Environment.SetEnvironmentVariable("WWW_SERVER", "http://127.0.0.1:9");
         Play.Do("tap ShopGUI/View/InviteBtn/Bg", "tap ShopGUI/View/CheckBtn/Bg", "wait 0.2");
         System.Environment.SetEnvironmentVariable("WWW_SERVER", null);
@@ -118,7 +111,7 @@ public class MenuTests {
     public void GameCenterSignInAndReports() {
         Play.Fresh();
         DataStorage.Instance.PercentToPassTraining = 100;
-        List<string> log = Printed();
+        List<string> log = Play.Printed();
         Host.LoadScene("home");
         Assert.Contains("ReportProgress: hr_pass_training 100", log);
         Play.Do("tap GUI/GCenterBtn");
@@ -129,7 +122,7 @@ public class MenuTests {
     [Fact]
     public void BannerPlacePerScene() {
         Play.Fresh();
-        List<string> log = Printed();
+        List<string> log = Play.Printed();
         Host.LoadScene("home");
         Play.Do("tap GUI/OptionBtn");
         AppSession.Instance.loadGlScene(Config.Instance.GLevelGroups[0].GLevels[1]);

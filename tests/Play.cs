@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 
@@ -23,6 +24,13 @@ public static class Play {
 
     public static string Show() {
         return Commands.Show();
+    }
+
+    // what the game printed (Debug.Log, OpenURL, the stand-ins) from now on
+    public static List<string> Printed() {
+        List<string> log = new List<string>();
+        Host.Print = log.Add;
+        return log;
     }
 
     public static GLevelConf Gl(int glgInd, int glInd) {

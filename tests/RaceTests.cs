@@ -284,8 +284,7 @@ public class RaceTests {
         Play.Do("tap GUI/Popup/Btn1/Bg", "wait 0.5");  // Resume
         Assert.False(Env().GamePaused);
         Assert.NotEqual(robot, Heli(9).transform.position);
-        List<string> log = new List<string>();
-        Host.Print = log.Add;
+        List<string> log = Play.Printed();
         Play.Do("tap GUI/PauseBtn", "tap GUI/Popup/Btn1/Bg", "wait 1.5");  // resumed before the popup's interstitial came
         Assert.DoesNotContain(log, l => l.StartsWith("Ads: show interstitial"));
         Environment env = Env();
