@@ -85,8 +85,9 @@ public static class Commands {
 	static Vector2 Centre(string path) {
 		GameObject obj = GameObject.Find(path);
 		if (obj == null) obj = Host.AllObjects().Find(o => PathOf(o) == path);
-		if (obj == null || obj.GetComponent<GUITexture>() == null) throw new ArgumentException("no object with a GUITexture " + path);
-		Rect r = obj.GetComponent<GUITexture>().pixelInset;
+		GUITexture texr = obj == null ? null : obj.GetComponent<GUITexture>();
+		if (texr == null) throw new ArgumentException("no object with a GUITexture " + path);
+		Rect r = texr.pixelInset;
 		return new Vector2(r.x + r.width / 2, r.y + r.height / 2);
 	}
 
