@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using UnityEngine.SocialPlatforms;
 
 public class Environment : MonoBehaviour
 {
@@ -52,7 +51,7 @@ public class Environment : MonoBehaviour
 	private float pathUpShiftY;
 	private float pathDownShiftY;
 	private Vector3 pathEndPosShift;
-	private float buildingLenght;
+	private float buildingLength;
 	private int maxBldsFPathLR;
 	private int maxBldsLRPathL;
 	private int maxBldsLRPathS;
@@ -126,7 +125,7 @@ public class Environment : MonoBehaviour
 		pathDownRotnX = 45;
 		pathUpRotnX = -pathDownRotnX;
 
-		buildingLenght = 40;
+		buildingLength = 40;
 		maxBldsFPathLR = 3;
 		maxBldsLRPathL = 2;
 		maxBldsLRPathS = 1;
@@ -235,8 +234,8 @@ public class Environment : MonoBehaviour
 	{
 		if (appSess.CurrSceneType == SceneType.env_generator) 
 		{
-			float sY;
 			float sX;
+			float sY;
 			// button sizes
 			float bW = 55;
 			float bH = 20;
@@ -247,79 +246,79 @@ public class Environment : MonoBehaviour
 			float txtw = bW * 2 + ss;
 			int pbCnt = pathBlocks.Count;
 			
-			sX = tblx;
-			sY = Screen.width - tblx - txtw;
+			sY = tblx;
+			sX = Screen.width - tblx - txtw;
 			
 			if (pbCnt < 1)
 			{
-				GUI.Label (new Rect (sY, sX, txtw, bH), "Start (x,z,degree):");
+				GUI.Label (new Rect (sX, sY, txtw, bH), "Start (x,z,degree):");
 			}
-			sX += bH;
+			sY += bH;
 			
 			if (pbCnt < 1)
 			{
-				initPBlockPosDirStr = GUI.TextField (new Rect (sY, sX, txtw, bH), initPBlockPosDirStr, 100);
+				initPBlockPosDirStr = GUI.TextField (new Rect (sX, sY, txtw, bH), initPBlockPosDirStr, 100);
 			}
-			sX += bH + ss * 2;
+			sY += bH + ss * 2;
 			
-			sY += txtw / 2 - bW / 2;
-			if (!isGenrPathEnded && GUI.Button (new Rect (sY, sX, bW, bH), "Forwd"))
+			sX += txtw / 2 - bW / 2;
+			if (!isGenrPathEnded && GUI.Button (new Rect (sX, sY, bW, bH), "Forwd"))
 			{
 				DoGenrForwd();
 			}
-			sX += bH + ss;
-			sY = Screen.width - tblx - txtw;
+			sY += bH + ss;
+			sX = Screen.width - tblx - txtw;
 			
-			if (!isGenrPathEnded && GUI.Button (new Rect (sY, sX, bW, bH), "Left"))
+			if (!isGenrPathEnded && GUI.Button (new Rect (sX, sY, bW, bH), "Left"))
 			{
 				DoGenrLeft();
 			}
-			sY += bW + ss;
+			sX += bW + ss;
 			
-			if (!isGenrPathEnded && GUI.Button (new Rect (sY, sX, bW, bH), "Right"))
+			if (!isGenrPathEnded && GUI.Button (new Rect (sX, sY, bW, bH), "Right"))
 			{
 				DoGenrRight();
 			}
-			sX += bH + ss * 2;
-			sY -= ss / 2 + bW / 2;
+			sY += bH + ss * 2;
+			sX -= ss / 2 + bW / 2;
 			
-			if (actGenrBtnUp && GUI.Button (new Rect (sY, sX, bW, bH), "Up"))
+			if (actGenrBtnUp && GUI.Button (new Rect (sX, sY, bW, bH), "Up"))
 			{
 				DoGenrUp();
 			}
-			sX += bH + ss;
+			sY += bH + ss;
 
-			if (actGenrBtnDown && GUI.Button (new Rect (sY, sX, bW, bH), "Down"))
+			if (actGenrBtnDown && GUI.Button (new Rect (sX, sY, bW, bH), "Down"))
 			{
 				DoGenrDown();
 			}
-			sX += bH + ss * 3;
-			sY = Screen.width - tblx - txtw;
+			sY += bH + ss * 3;
+			sX = Screen.width - tblx - txtw;
 			
-			if (GUI.Button (new Rect (sY, sX, txtw, bH), "View"))
+			if (GUI.Button (new Rect (sX, sY, txtw, bH), "View"))
 			{
 				DoGenrView();
 			}
-			sX += bH + ss;
+			sY += bH + ss;
 
-			if (pbCnt > 0 && GUI.Button (new Rect (sY, sX, txtw, bH), "Delete"))
+			if (pbCnt > 0 && GUI.Button (new Rect (sX, sY, txtw, bH), "Delete"))
 			{
 				DoGenrDelete();
 			}
-			sX += bH + ss;
+			sY += bH + ss;
 
-			if (actGenrBtnDone && GUI.Button (new Rect (sY, sX, txtw, bH), "Done"))
+			if (actGenrBtnDone && GUI.Button (new Rect (sX, sY, txtw, bH), "Done"))
 			{
 				DoGenrDone();
 			}
-			sX += bH + ss;
+			sY += bH + ss;
 			
 			confStr = GUI.TextArea(
-                new Rect (sY, sX, txtw, bH * 5),
+                new Rect (sX, sY, txtw, bH * 5),
 				!isGenrPathEnded ? string.Empty : confStr);
-			sX += bH * 5 + ss;
+			sY += bH * 5 + ss;
 
-			if (GUI.Button (new Rect (sY, sX, txtw, bH), "New"))
+			if (GUI.Button (new Rect (sX, sY, txtw, bH), "New"))
 			{
 				DoGenrNew();
 			}
@@ -614,18 +613,18 @@ public class Environment : MonoBehaviour
 		if (bldTypes != null)
 		{
 			int allCount = bldTypes.Count;
-			int rCount;
+			int lCount;
 			if (pathBlockType == PathBlockType.forward)
 			{
-				rCount = Mathf.RoundToInt (allCount * 0.5f);
+				lCount = Mathf.RoundToInt (allCount * 0.5f);
 			}
 			else if (pathBlockType == PathBlockType.left)
 			{
-				rCount = Mathf.RoundToInt (allCount * (float) maxBldsLRPathS / (maxBldsLRPathS + maxBldsLRPathL));
+				lCount = Mathf.RoundToInt (allCount * (float) maxBldsLRPathS / (maxBldsLRPathS + maxBldsLRPathL));
 			}
 			else
 			{
-				rCount = Mathf.RoundToInt (allCount * (float) maxBldsLRPathL / (maxBldsLRPathS + maxBldsLRPathL));
+				lCount = Mathf.RoundToInt (allCount * (float) maxBldsLRPathL / (maxBldsLRPathS + maxBldsLRPathL));
 			}
 						
 			buildings = new List<GameObject> ();
@@ -634,9 +633,9 @@ public class Environment : MonoBehaviour
 			GameObject buildingSamp;
 			GameObject building;
 			
-			// right side buildings
-			shiftZ = (buildingLenght * rCount)/2 - buildingLenght/2;
-			for (int i = 0; i < rCount; i++)
+			// left side buildings
+			shiftZ = (buildingLength * lCount)/2 - buildingLength/2;
+			for (int i = 0; i < lCount; i++)
 			{
 				buildingSamp = buildingSamples[(int) bldTypes[i]];
 				building = Instantiate(buildingSamp) as GameObject;
@@ -648,12 +647,12 @@ public class Environment : MonoBehaviour
 					pathBlock.transform.right, Vector3.up);
 				
 				buildings.Add(building);
-				shiftZ -= buildingLenght;
+				shiftZ -= buildingLength;
 			}
 			
-			// left side buildings
-			shiftZ = (buildingLenght * (allCount - rCount))/2 - buildingLenght/2;
-			for (int i = rCount; i < allCount; i++)
+			// right side buildings
+			shiftZ = (buildingLength * (allCount - lCount))/2 - buildingLength/2;
+			for (int i = lCount; i < allCount; i++)
 			{
 				buildingSamp = buildingSamples[(int) bldTypes[i]];
 				building = Instantiate(buildingSamp) as GameObject;
@@ -665,7 +664,7 @@ public class Environment : MonoBehaviour
 					-pathBlock.transform.right, Vector3.up);
 				
 				buildings.Add(building);
-				shiftZ -= buildingLenght;
+				shiftZ -= buildingLength;
 			}
 		}
 		
@@ -759,28 +758,28 @@ public class Environment : MonoBehaviour
 	private void GenrConfigStr()
 	{
 		int pbType;
-		List<string> pbTypeh = new List<string> ();
+		List<string> pbStrs = new List<string> ();
 		for (int i = 0; i < pathBlocks.Count; i++)
 		{
 			pbType = (int) getPathBlockTypeOfPathBlock (pathBlocks [i]);
-			string bsh = string.Empty;
+			string bldsStr = string.Empty;
 			if (buildingss [i] != null)
 			{
-				List<string> bldsh = new List<string> ();
+				List<string> bldStrs = new List<string> ();
 				for (int j = 0; j < buildingss[i].Count; j++)
 				{
 					int bt = (int) getBuildingTypeOfBuilding(buildingss[i][j]);
-					bldsh.Add(bt.ToString());
+					bldStrs.Add(bt.ToString());
 				}
-				bsh = ",lb(" + string.Join(",", bldsh.ToArray()) + ")";
+				bldsStr = ",lb(" + string.Join(",", bldStrs.ToArray()) + ")";
 			}
-			pbTypeh.Add("p(" + pbType + bsh + ")");
+			pbStrs.Add("p(" + pbType + bldsStr + ")");
 		}
 		
 		confStr = "gLevels.Add(new GLevelConf(v(" 
 			+ initPathBlockPos.x + "," + initPathBlockPos.y + "," + initPathBlockPos.z + "),v("
 			+ initPathBlockDir.x + "," + initPathBlockDir.y + "," + initPathBlockDir.z + "),lp("
-			+ string.Join(",", pbTypeh.ToArray()) + ")));";
+			+ string.Join(",", pbStrs.ToArray()) + ")));";
 	}
 	
 	public PathBlockType getPathBlockTypeOfPathBlock(GameObject pathBlock)
@@ -955,10 +954,8 @@ public class Environment : MonoBehaviour
 
 	private BuildingType getBuildingTypeOfBuilding(GameObject building)
 	{
-		BuildingType buildingType;
 		string bName = building.tag.Replace("building_", string.Empty);
-		buildingType = (BuildingType) Convert.ToInt32(bName);
-		return buildingType;
+		return (BuildingType) Convert.ToInt32(bName);
 	}
 	
 	private void DestroyBuildingsAroundEndPb()
@@ -971,16 +968,16 @@ public class Environment : MonoBehaviour
 		DestroyBuildings(pathBlocks.Count - 1);
 	}
 	
-	private void DestroyBuildings(int pathBockIndx)
+	private void DestroyBuildings(int pathBlockIndx)
 	{
-		List<GameObject> buildings = buildingss [pathBockIndx];
+		List<GameObject> buildings = buildingss [pathBlockIndx];
 		if (buildings != null)
 		{
 			foreach (GameObject building in buildings) 
 			{
 				Destroy (building);
 			}
-			buildingss [pathBockIndx] = null;
+			buildingss [pathBlockIndx] = null;
 		}
 	}
 	
@@ -1102,14 +1099,14 @@ public class Environment : MonoBehaviour
 			GameObject lastPb = pathBlocks [pathBlocks.Count - 2];
 			Vector3 sttEPos = getStartPosOfPathBlock (firstPb);
 			Vector3 sttEDir = getStartDirOfPathBlock (firstPb);
-			Vector3 sttELeftShift = h.RotateVect (sttEDir, 90, Vector3.up) * pathFUDWidthHalf;
+			Vector3 sttERightShift = h.RotateVect (sttEDir, 90, Vector3.up) * pathFUDWidthHalf;
 			Vector3 endEPos = getEndPosOfPathBlock (lastPb);
 			Vector3 endEDir = getEndDirOfPathBlock (lastPb);
 			Vector3 endERightShift = h.RotateVect (endEDir, 90, Vector3.up) * pathFUDWidthHalf;
 			Vector3 endERightMiddlePos = endEPos + endERightShift;
 			Vector3 endELeftMiddlePos = endEPos - endERightShift;
-			Vector3 rightPathDir = h.RotateVect (sttEPos + sttELeftShift - endERightMiddlePos, 90, Vector3.up);
-			Vector3 leftPathDir = h.RotateVect (sttEPos - sttELeftShift - endELeftMiddlePos, -90, Vector3.up);
+			Vector3 rightPathDir = h.RotateVect (sttEPos + sttERightShift - endERightMiddlePos, 90, Vector3.up);
+			Vector3 leftPathDir = h.RotateVect (sttEPos - sttERightShift - endELeftMiddlePos, -90, Vector3.up);
 			Math3d.LinePlaneIntersection (out pbPosTop, pbPos, pbTransm.right, rightPathDir, endERightMiddlePos);
 			float pointShiftRMax = (pbPosTop - pbPos).magnitude;
 			Math3d.LinePlaneIntersection (out pbPosTop, pbPos, -pbTransm.right, leftPathDir, endELeftMiddlePos);
