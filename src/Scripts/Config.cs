@@ -262,23 +262,23 @@ public sealed class Config {
     
     void InitGLevelsExtraData() {
 
-        int gLevelI, pathBlockI, rewardScore;
+        int gLevelGI, gLevelI, rewardScore;
         
         rewardScore = 0;
 
-        gLevelI = 0;
+        gLevelGI = 0;
         foreach (GLevelGroupConf gLevelG in gLevelGroups) {
 
-            gLevelG.InitExtra(gLevelI);
+            gLevelG.InitExtra(gLevelGI);
 
-            pathBlockI = 0;
+            gLevelI = 0;
             foreach(GLevelConf gLevel in gLevelG.GLevels) {
-                gLevel.InitExtra(gLevelI, pathBlockI, gLevelG, rewardScore);
+                gLevel.InitExtra(gLevelGI, gLevelI, gLevelG, rewardScore);
                 rewardScore++;
-                pathBlockI++;
+                gLevelI++;
             }
 
-            gLevelI++;
+            gLevelGI++;
         }
     }
 }
