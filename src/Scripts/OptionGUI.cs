@@ -59,7 +59,7 @@ public class OptionGUI : MonoBehaviour {
 		appSess = AppSession.Instance;
 		ds = DataStorage.Instance;
 		sm = GameObject.Find("StoreManager").GetComponent<StoreManager>();
-		infoPopup = transform.transform.Find("InfoPopup").gameObject;
+		infoPopup = transform.Find("InfoPopup").gameObject;
 		
 		// find left game object
 		backBtnTxr = transform.Find("BackBtn").GetComponent<GUITexture>();
@@ -196,51 +196,51 @@ public class OptionGUI : MonoBehaviour {
 			iconInset.width,
 			iconInset.height
 		);
-		GUIText titleTxr = lapBtnTxt;
-		titleTxr.fontSize = Mathf.RoundToInt(titleInset.height);
-		titleTxr.pixelOffset = new Vector2(
+		GUIText titleTxt = lapBtnTxt;
+		titleTxt.fontSize = Mathf.RoundToInt(titleInset.height);
+		titleTxt.pixelOffset = new Vector2(
 			lapBtnTxr.pixelInset.x + titleInset.x,
 			lapBtnTxr.pixelInset.y + titleInset.y
 		);
-		titleTxr = soundBtnTxt;
-		titleTxr.fontSize = Mathf.RoundToInt(titleInset.height);
-		titleTxr.pixelOffset = new Vector2(
+		titleTxt = soundBtnTxt;
+		titleTxt.fontSize = Mathf.RoundToInt(titleInset.height);
+		titleTxt.pixelOffset = new Vector2(
 			soundBtnTxr.pixelInset.x + titleInset.x,
 			soundBtnTxr.pixelInset.y + titleInset.y
 		);
-		titleTxr = inputBtnTxt;
-		titleTxr.fontSize = Mathf.RoundToInt(titleInset.height);
-		titleTxr.pixelOffset = new Vector2(
+		titleTxt = inputBtnTxt;
+		titleTxt.fontSize = Mathf.RoundToInt(titleInset.height);
+		titleTxt.pixelOffset = new Vector2(
 			inputBtnTxr.pixelInset.x + titleInset.x,
 			inputBtnTxr.pixelInset.y + titleInset.y
 		);
-		titleTxr = transform.Find("InfoBtn/Title").GetComponent<GUIText>();
-		titleTxr.fontSize = Mathf.RoundToInt(titleInset.height);
-		titleTxr.pixelOffset = new Vector2(
+		titleTxt = transform.Find("InfoBtn/Title").GetComponent<GUIText>();
+		titleTxt.fontSize = Mathf.RoundToInt(titleInset.height);
+		titleTxt.pixelOffset = new Vector2(
 			infoBtnTxr.pixelInset.x + titleInset.x,
 			infoBtnTxr.pixelInset.y + titleInset.y
 		);
-		titleTxr = transform.Find("LikeBtn/Title").GetComponent<GUIText>();
-		titleTxr.fontSize = Mathf.RoundToInt(titleInset.height);
-		titleTxr.pixelOffset = new Vector2(
+		titleTxt = transform.Find("LikeBtn/Title").GetComponent<GUIText>();
+		titleTxt.fontSize = Mathf.RoundToInt(titleInset.height);
+		titleTxt.pixelOffset = new Vector2(
 			likeBtnTxr.pixelInset.x + titleInset.x,
 			likeBtnTxr.pixelInset.y + titleInset.y
 		);
-		titleTxr = transform.Find("FollowBtn/Title").GetComponent<GUIText>();
-		titleTxr.fontSize = Mathf.RoundToInt(titleInset.height);
-		titleTxr.pixelOffset = new Vector2(
+		titleTxt = transform.Find("FollowBtn/Title").GetComponent<GUIText>();
+		titleTxt.fontSize = Mathf.RoundToInt(titleInset.height);
+		titleTxt.pixelOffset = new Vector2(
 			followBtnTxr.pixelInset.x + titleInset.x,
 			followBtnTxr.pixelInset.y + titleInset.y
 		);
-		titleTxr = transform.Find("InviteBtn/Title").GetComponent<GUIText>();
-		titleTxr.fontSize = Mathf.RoundToInt(titleInset.height);
-		titleTxr.pixelOffset = new Vector2(
+		titleTxt = transform.Find("InviteBtn/Title").GetComponent<GUIText>();
+		titleTxt.fontSize = Mathf.RoundToInt(titleInset.height);
+		titleTxt.pixelOffset = new Vector2(
 			inviteBtnTxr.pixelInset.x + titleInset.x,
 			inviteBtnTxr.pixelInset.y + titleInset.y
 		);
-		titleTxr = transform.Find("MoreGameBtn/Title").GetComponent<GUIText>();
-		titleTxr.fontSize = Mathf.RoundToInt(titleInset.height);
-		titleTxr.pixelOffset = new Vector2(
+		titleTxt = transform.Find("MoreGameBtn/Title").GetComponent<GUIText>();
+		titleTxt.fontSize = Mathf.RoundToInt(titleInset.height);
+		titleTxt.pixelOffset = new Vector2(
 			moreGmBtnTxr.pixelInset.x + titleInset.x,
 			moreGmBtnTxr.pixelInset.y + titleInset.y
 		);
@@ -298,7 +298,7 @@ public class OptionGUI : MonoBehaviour {
  		GCenterManager.Instance.Process();
  		
 		// keep screen awake
-		Screen.sleepTimeout = -1;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
 		// update ad
 		GameObject.Find("AdManager").GetComponent<AdManager>().UpdPosForCurrScene();
