@@ -125,8 +125,8 @@ public class GLevelGUI : MonoBehaviour {
 		playerHeli = h.FindPlayerHelicopter().GetComponent<Helicopter>();
 
 		// Get reference to popup game objects.
-		popup = transform.transform.Find("Popup").gameObject;
-		traingPopup = transform.transform.Find("TraingPopup").gameObject;
+		popup = transform.Find("Popup").gameObject;
+		traingPopup = transform.Find("TraingPopup").gameObject;
 
 		// Get reference to popup game objects' texture.
 		popupTxr = transform.Find("Popup/Bg").GetComponent<GUITexture>();
@@ -1040,7 +1040,7 @@ public class GLevelGUI : MonoBehaviour {
 	/// </summary>
 	public void FinishRace() {
 		
-		int numRacer = 5;
+		int lastPassingRacePos = 5;
 		int playerRacePos = glInd.PlayerRacePos;
 
 		// Set result text.
@@ -1072,7 +1072,7 @@ public class GLevelGUI : MonoBehaviour {
 		// Check training or blind running.
 		GLevelConf glConf = env.GlConf;
 		if (h.IsGlTraining(glConf)) {
-			int percentToPass = playerRacePos <= numRacer ? 100 : 0;
+			int percentToPass = playerRacePos <= lastPassingRacePos ? 100 : 0;
 			if (ds.PercentToPassTraining < percentToPass) {
 				ds.PercentToPassTraining = percentToPass;
 			}
@@ -1084,7 +1084,7 @@ public class GLevelGUI : MonoBehaviour {
 		}
 		
 
-		if (playerRacePos <= numRacer && ds.IsGlPassed(glConf) == false) {
+		if (playerRacePos <= lastPassingRacePos && ds.IsGlPassed(glConf) == false) {
 			ds.SetGlPassed(glConf, true);
 		}
 
