@@ -27,12 +27,12 @@ public class HeliCamera : MonoBehaviour {
 		Vector3 camPos = playerHeli.position + camToPlayerDir;
 		//---if not ready to follow, lerp to the target position until close enough...
 		if(readyToFollow)
-		{	base.transform.position = camPos;	}
+		{	transform.position = camPos;	}
 		else
 		{
 			float distLeft;
-			base.transform.position = Vector3.Lerp(base.transform.position, camPos, 3f * Time.deltaTime);
-			distLeft = (camPos - base.transform.position).magnitude;
+			transform.position = Vector3.Lerp(transform.position, camPos, 3f * Time.deltaTime);
+			distLeft = (camPos - transform.position).magnitude;
 			if(distLeft < 0.01f)	//---if close enough, then ready to follow...
 			{
 				readyToFollow = true;
@@ -43,8 +43,8 @@ public class HeliCamera : MonoBehaviour {
 		SmoothLookAt();
 	}
 	void SmoothLookAt() {
-		Vector3 lookDirection = playerHeli.position - base.transform.position;
+		Vector3 lookDirection = playerHeli.position - transform.position;
 		Quaternion rotation = Quaternion.LookRotation(lookDirection, Vector3.up);
-		base.transform.rotation = Quaternion.Lerp(base.transform.rotation, rotation, speed * Time.deltaTime);
+		transform.rotation = Quaternion.Lerp(transform.rotation, rotation, speed * Time.deltaTime);
 	}	//--function SmoothLookAt...
 }
