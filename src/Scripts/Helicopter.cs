@@ -39,7 +39,7 @@ public class Helicopter : MonoBehaviour
 		private List<AudioClip> soundClips;
 		private float robotAccelernMax,robotVelocityMax;
 		private GameObject explosion;
-		private bool engineOn,controllOn;
+		private bool engineOn,controlOn;
 		private GameObject mrBladeBroken,trBladeBroken;
 		private bool disqualified,exploded,raceFinished;
 		private bool gamePaused;
@@ -82,11 +82,11 @@ public class Helicopter : MonoBehaviour
 						environment=null;
 				}
 				UpdPowerProp();
-				float dispa=2f,wingAngle=22.5f*Mathf.Deg2Rad;
+				float liftToWeightMax=2f,wingAngle=22.5f*Mathf.Deg2Rad;
 				flVelToCollInpFact=100f*10f/9f;
 				flVelToCyclInpFact=flVelToCollInpFact*0.75f;
 				flVelToPedlInpFact=flVelToCollInpFact*2f;
-				mrBlForceToWVelFact=Physics.gravity.magnitude*rigidbody.mass*dispa
+				mrBlForceToWVelFact=Physics.gravity.magnitude*rigidbody.mass*liftToWeightMax
 					/(Mathf.Pow(flVelToCollInpFact,2)*4);
 				centlForceFact=Mathf.Pow(2*flVelToCollInpFact,2)
 					*mrBlForceToWVelFact*(1/Mathf.Tan(wingAngle)-Mathf.Tan(wingAngle));
@@ -130,7 +130,7 @@ public class Helicopter : MonoBehaviour
 				soundClips.Add(Resources.Load("HeliSounds/high") as AudioClip);
 				AddExplosionGObj();
 				engineOn=true;
-				controllOn=true;
+				controlOn=true;
 				mrBladeBroken=transform.Find("MainRotor/blade_broken").gameObject;
 				trBladeBroken=transform.Find("TailRotor/blade_broken").gameObject;
 				mrBladeBroken.SetActive(false);
@@ -190,7 +190,7 @@ public class Helicopter : MonoBehaviour
 				UpdPrevPositions();
 				if(environment.playState!=PlayState.wait){
 						PlaySound();
-						RotateRorors();
+						RotateRotors();
 				}
 		}
 		
@@ -300,7 +300,7 @@ public class Helicopter : MonoBehaviour
 				prevTailRotorPos=tailRotor.position;
 		}
 		
-		private void RotateRorors(){
+		private void RotateRotors(){
 				if(mrAngVel<mrAngVelMax){
 						mrAngVel+=mrAngAccrn*Time.deltaTime;
 						if(mrAngVel>mrAngVelMax)mrAngVel=mrAngVelMax;
@@ -385,8 +385,8 @@ public class Helicopter : MonoBehaviour
 					  :Mathf.Pow(Mathf.Abs(input),1)*flVelToInpFact*inpSign;
 		}
 		
-		private float RadiousToWDrag(float radious){//wDrag-windDrag
-				return AreaToWDrag(Mathf.PI*radious*radious);
+		private float RadiusToWDrag(float radius){//wDrag-windDrag
+				return AreaToWDrag(Mathf.PI*radius*radius);
 		}
 		
 		private float AreaToWDrag(float area){
@@ -481,7 +481,7 @@ public class Helicopter : MonoBehaviour
 		}
 		
 		private void HandoverToRobot(){
-				controllOn=false;
+				controlOn=false;
 				InitRobot();
 		}
 
@@ -580,9 +580,9 @@ public class Helicopter : MonoBehaviour
 			robotAccelernMax=Physics.gravity.magnitude*1.9f;
 			robotVelocityMax=(pwrStage*100f/3+170)/3.6f;
 			rigidbody.mass=450f*pwrStage/3+200;
-			transform.Find("PowerBoosts/P1").gameObject.SetActive(pwrStage>=1?true:false);
-			transform.Find("PowerBoosts/P2").gameObject.SetActive(pwrStage>=2?true:false);
-			transform.Find("PowerBoosts/P3").gameObject.SetActive(pwrStage>=3?true:false);
+			transform.Find("PowerBoosts/P1").gameObject.SetActive(pwrStage>=1);
+			transform.Find("PowerBoosts/P2").gameObject.SetActive(pwrStage>=2);
+			transform.Find("PowerBoosts/P3").gameObject.SetActive(pwrStage>=3);
 		}
 
 		public float AwayFromPbUp{
@@ -657,8 +657,8 @@ public class Helicopter : MonoBehaviour
 				get{return engineOn;}
 		}
 		
-		public bool ControllOn{
-				get{return controllOn;}
+		public bool ControlOn{
+				get{return controlOn;}
 		}
 		
 		public Vector3 GnrdMrForce{

@@ -161,7 +161,7 @@ public class GLevelInput : MonoBehaviour {
 		}
 		float pedlInpIndPosX;
 		float collInpIndPosY;
-		if(playerHeli.EngineOn && playerHeli.ControllOn) {
+		if(playerHeli.EngineOn && playerHeli.ControlOn) {
 			pedlInpIndPosX = piiPosXZero;
 			collInpIndPosY = isCollInpAuto ? CalcCiiPosYAuto() : collInpIndTexr.pixelInset.y;
 			if(glGui.CurrPopupType == GlPopupType.none) {
@@ -267,7 +267,7 @@ public class GLevelInput : MonoBehaviour {
 		cyclicInpGuiText.text = heliKmph.magnitude.ToString("0.0") + " km/h";
 	}
 	void UpdCyclicInput() {
-		if(playerHeli.EngineOn == false || playerHeli.ControllOn == false) {
+		if(playerHeli.EngineOn == false || playerHeli.ControlOn == false) {
 			inpCyclicFord = 0;
 			inpCyclicRigt = 0;
 			return;
