@@ -168,7 +168,7 @@ public class HomeGUI : MonoBehaviour {
     
     UpdViewForAndroid();
     if (!bg1Snd.isPlaying) bg1Snd.Play();
-    invitnCodeGObj.SetActive(ds.InvitnCodeDone ? false : true);
+    invitnCodeGObj.SetActive(!ds.InvitnCodeDone);
     UpdAddBoostCont();
     UpdShopInfo();
     h.MuteAllSound(ds.SoundMuted);
