@@ -158,10 +158,10 @@ public class HeliRobot : MonoBehaviour
     {
         Vector3 targetPoint;
 
-        int frontPointIndx = environment.purifyPbIndx(currPbIndx - 1);
-        Vector3 v = majorTargetPoints[currPbIndx] - majorTargetPoints[frontPointIndx];
+        int prevPointIndx = environment.purifyPbIndx(currPbIndx - 1);
+        Vector3 v = majorTargetPoints[currPbIndx] - majorTargetPoints[prevPointIndx];
         Vector3 v0 = v.normalized;
-        Vector3 pointOnPath = Vector3.Project(heliMrPos - majorTargetPoints[frontPointIndx], v0) + targetPointAway * v0;
+        Vector3 pointOnPath = Vector3.Project(heliMrPos - majorTargetPoints[prevPointIndx], v0) + targetPointAway * v0;
         float dv = pointOnPath.magnitude - v.magnitude;
         if (dv > 0)
         {
@@ -172,7 +172,7 @@ public class HeliRobot : MonoBehaviour
         }
         else
         {
-            targetPoint = pointOnPath + majorTargetPoints[frontPointIndx];
+            targetPoint = pointOnPath + majorTargetPoints[prevPointIndx];
         }
 
         return targetPoint;
