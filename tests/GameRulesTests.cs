@@ -6,7 +6,6 @@ using Xunit;
 // The game's own rules: route catalogue, saved progress, R$ and the pointer.
 public class GameRulesTests {
 
-    // J1
     [Fact]
     public void CatalogueOfRoutes() {
         Play.Fresh();
@@ -29,7 +28,6 @@ public class GameRulesTests {
         Assert.Null(h.GetNextGl(Play.Gl(3, 2)));
     }
 
-    // J2
     [Fact]
     public void SavedValuesSurviveRestart() {
         Play.Fresh();

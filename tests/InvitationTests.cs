@@ -44,7 +44,6 @@ public class InvitationTests : IDisposable {
         return Play.Show();
     }
 
-    // J6
     [Fact]
     public void FriendAcceptsCodeAndInviterChecksFreeRD() {
         string code = CodeOf("phone-a");

@@ -11,7 +11,6 @@ public class MenuTests {
         Host.LoadScene(scene);
     }
 
-    // J3
     [Fact]
     public void HomeScreen() {
         Play.Start("home");
@@ -40,7 +39,7 @@ public class MenuTests {
         Assert.StartsWith("scene option", Play.Show());
     }
 
-    // J3 at the start: a mistyped command is told and skipped, and holds no key
+    // a mistyped command at the start is told and skipped, and holds no key
     [Fact]
     public void MistypedCommandsLeaveTheStartRunning() {
         Play.Fresh();
@@ -55,7 +54,7 @@ public class MenuTests {
         Assert.StartsWith("scene option", Play.Show());
     }
 
-    // J4, and J2 through the screen
+    // the options, and the saved settings through the screen
     [Fact]
     public void OptionsScreen() {
         Play.Start("option");
@@ -83,7 +82,6 @@ public class MenuTests {
         Assert.StartsWith("scene home", Play.Show());
     }
 
-    // J5
     [Fact]
     public void ShopSlidesInAndOut() {
         Play.Start("home");
@@ -106,7 +104,6 @@ public class MenuTests {
         Assert.Contains("GUI/AddRDBtn/Title: R$1,250", Play.Show());
     }
 
-    // J15
     [Fact]
     public void GameCenterSignInAndReports() {
         Play.Fresh();
@@ -118,7 +115,6 @@ public class MenuTests {
         Assert.Contains("ShowAchievementsUI", log);
     }
 
-    // J16
     [Fact]
     public void BannerPlacePerScene() {
         Play.Fresh();

@@ -64,7 +64,6 @@ public class RaceTests {
         return Play.Store().GetBalanceRD();
     }
 
-    // J7
     [Fact]
     public void TrackIsLaidWithTenHelicoptersOnTheStartBlock() {
         Play.Fresh();
@@ -96,7 +95,6 @@ public class RaceTests {
         Assert.Contains("Earth 0\\nPos: 1st\\nLap: 1/1", Play.Show());
     }
 
-    // J8
     [Fact]
     public void CameraSettlesBehindThePlayerThenTheRaceStarts() {
         Play.Fresh();
@@ -115,7 +113,6 @@ public class RaceTests {
         Assert.Contains("texture Input/Pedal/Scale", Play.Show());
     }
 
-    // J9
     [Fact]
     public void PlayerFliesWithSlidersKeysAndTilt() {
         Play.Fresh();
@@ -170,7 +167,6 @@ public class RaceTests {
         Assert.Equal(0.24f, Heli(0).inpCyclicFord, 2);
     }
 
-    // J10
     [Fact]
     public void RobotsFlyTheRouteAndLandAfterTheLastLap() {
         Play.Fresh();
@@ -193,7 +189,6 @@ public class RaceTests {
         Assert.True(leader.HeliKmph.magnitude < 1);
     }
 
-    // J11
     [Fact]
     public void HudShowsRoutePositionLapSpeedAndWarns() {
         Play.Fresh();
@@ -220,7 +215,6 @@ public class RaceTests {
         Assert.True(warning.isPlaying);
     }
 
-    // J12
     [Fact]
     public void FinishingPlacesRewardsAndOffersTheNextRoute() {
         Play.Fresh();
@@ -317,7 +311,6 @@ public class RaceTests {
         Assert.DoesNotContain("TraingPopup/Desc", Play.Show());
     }
 
-    // J13
     [Fact]
     public void GeneratorLaysARouteAndPrintsItsLine() {
         Play.Start("env_generator");
@@ -352,7 +345,6 @@ public class RaceTests {
         Assert.Equal(38, env.PathBlocks.Count);
     }
 
-    // J14
     [Fact]
     public void AllRoutesLieSideBySide() {
         Play.Start("all_level_envs");
