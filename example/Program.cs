@@ -123,8 +123,7 @@ public static class Program {
 	public static void Main(string[] args) {
 		Device.Setup();
 		if (args.Length == 3 && args[0] == "glevel") {
-			Config conf = Config.Instance;
-			AppSession.Instance.loadGlScene(conf.GLevelGroups[int.Parse(args[1])].GLevels[int.Parse(args[2])]);
+			AppSession.Instance.loadGlScene(Config.Instance.GLevelGroups[int.Parse(args[1])].GLevels[int.Parse(args[2])]);
 			Host.Step();
 		} else Host.LoadScene(args.Length > 0 ? args[0] : "home");
 		string line;

@@ -143,11 +143,10 @@ namespace Soomla {
 		// Only items bought through the market are sold here; the market answers on a later frame.
 		public static void BuyItem(string itemId) {
 			VirtualItem item;
-			if (!StoreController.Items.TryGetValue(itemId, out item) || !(item is PurchasableVirtualItem) || !(((PurchasableVirtualItem)item).PurchaseType is PurchaseWithMarket)) {
+			if (!StoreController.Items.TryGetValue(itemId, out item) || !(item is PurchasableVirtualItem pvi) || !(pvi.PurchaseType is PurchaseWithMarket)) {
 				StoreEvents.UnexpectedError("No market item " + itemId);
 				return;
 			}
-			PurchasableVirtualItem pvi = (PurchasableVirtualItem)item;
 			new GameObject("MarketAnswer").AddComponent<MarketAnswer>().Item = pvi;
 		}
 	}

@@ -75,7 +75,7 @@ namespace UnityEngine {
 	public static class Time {
 		internal static int frame;
 		public static float deltaTime { get { return 0.02f; } }
-		public static float time { get { return frame * 0.02f; } }
+		public static float time { get { return frame * deltaTime; } }
 	}
 
 	public static class Screen {
