@@ -20,6 +20,12 @@ public class StoreManager : MonoBehaviour {
         StoreEvents.OnUnexpectedErrorInStore += onUnexpectedErrorInStore;
     }
 
+    void OnDestroy() {
+        StoreEvents.OnMarketPurchase -= onMarketPurchase;
+        StoreEvents.OnMarketPurchaseCancelled -= onMarketPurchaseCancelled;
+        StoreEvents.OnUnexpectedErrorInStore -= onUnexpectedErrorInStore;
+    }
+
     public bool Processing {
         get { return processing; }
     }
@@ -85,10 +91,6 @@ public class StoreManager : MonoBehaviour {
     }
 
     void endPurchase(string msg) {
-        // the manager of an ended scene still hears the store's events: it lets them pass
-        if (this == null) {
-            return;
-        }
         processing = false;
         procStatus = string.Empty;
         ShopGUI shop = shopGui();

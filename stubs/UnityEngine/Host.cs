@@ -224,7 +224,11 @@ namespace UnityEngine {
 
 		static void Mark(GameObject g) {
 			g.destroyed = true;
-			foreach (Component c in g.components) c.destroyed = true;
+			foreach (Component c in g.components) {
+				MonoBehaviour b = c as MonoBehaviour;
+				if (b != null && b.awoken && !c.destroyed) Call(b, "OnDestroy", null);
+				c.destroyed = true;
+			}
 			foreach (Transform child in g.transform.children) Mark(child.gameObject);
 		}
 	}
